@@ -126,7 +126,7 @@ namespace DotNetLibrary
                 try
                 {
                     var requestContent = new StringContent(jsonRequest, Encoding.UTF8, "application/json");
-                    string requestUrl = "https://api.openai.com/v1/chat/completions";
+                    string requestUrl = apiUrl;
                     var requestMessage = new HttpRequestMessage(HttpMethod.Post, requestUrl)
                     {
                         Content = requestContent
@@ -177,7 +177,7 @@ namespace DotNetLibrary
                     {
                         // Only a 429 response is retried; any other failure returns the exception
                         // message together with the status name.
-                        if (response.StatusCode.ToString() != "429")
+                        if ((int)response.StatusCode != 429)
                         {
                             return (e.Message , response.StatusCode.ToString());
                         }
