@@ -13,7 +13,7 @@ internal unsafe partial class Module1 {
 	[PreserveSig]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
-	[DllImport("", CallingConvention = CallingConvention.Cdecl, EntryPoint = "", SetLastError = true)]
+	[DllImport("msvcrt", CallingConvention = CallingConvention.Cdecl, EntryPoint = "free", SetLastError = true)]
 	internal unsafe static extern void FreeNativeBuffer(sbyte* p0);
 
 	[MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
@@ -32,7 +32,7 @@ internal unsafe partial class Module1 {
 	internal unsafe static extern void* AllocateNativeBlock(ulong p0);
 
 	[PreserveSig]
-	[DllImport("", CallingConvention = CallingConvention.Cdecl, EntryPoint = "", SetLastError = true)]
+	[DllImport("msvcrt", CallingConvention = CallingConvention.Cdecl, EntryPoint = "free", SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern void FreeNativeMemory(void* p0);
@@ -40,46 +40,46 @@ internal unsafe partial class Module1 {
 	[PreserveSig]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
-	[DllImport("", CallingConvention = CallingConvention.Cdecl, EntryPoint = "", SetLastError = true)]
+	[DllImport("msvcrt", CallingConvention = CallingConvention.Cdecl, EntryPoint = "strchr", SetLastError = true)]
 	internal unsafe static extern sbyte* strchr(sbyte* p0, int p1);
 
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[PreserveSig]
 	[SuppressUnmanagedCodeSecurity]
-	[DllImport("", CallingConvention = CallingConvention.Cdecl, EntryPoint = "", SetLastError = true)]
+	[DllImport("msvcrt", CallingConvention = CallingConvention.Cdecl, EntryPoint = "_mbstrlen", SetLastError = true)]
 	internal unsafe static extern ulong _mbstrlen(sbyte* p0);
 
 	[PreserveSig]
 	[SuppressUnmanagedCodeSecurity]
-	[DllImport("", CallingConvention = CallingConvention.Cdecl, EntryPoint = "", SetLastError = true)]
+	[DllImport("kernel32", CallingConvention = CallingConvention.Cdecl, EntryPoint = "WideCharToMultiByte", SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	internal unsafe static extern int WideCharToMultiByte(uint p0, uint p1, char* p2, int p3, sbyte* p4, int p5, sbyte* p6, int* p7);
 
 	[SuppressUnmanagedCodeSecurity]
 	[PreserveSig]
-	[DllImport("", CallingConvention = CallingConvention.Cdecl, EntryPoint = "", SetLastError = true)]
+	[DllImport("kernel32", CallingConvention = CallingConvention.Cdecl, EntryPoint = "MultiByteToWideChar", SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	internal unsafe static extern int MultiByteToWideChar(uint p0, uint p1, sbyte* p2, int p3, char* p4, int p5);
 
-	[DllImport("", CallingConvention = CallingConvention.Cdecl, EntryPoint = "", SetLastError = true)]
+	[DllImport("msvcrt", CallingConvention = CallingConvention.Cdecl, EntryPoint = "rand", SetLastError = true)]
 	[PreserveSig]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal static extern int rand();
 
 	[PreserveSig]
-	[DllImport("", CallingConvention = CallingConvention.Cdecl, EntryPoint = "", SetLastError = true)]
+	[DllImport("msvcrt", CallingConvention = CallingConvention.Cdecl, EntryPoint = "fclose", SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern int fclose(_iobuf* p0);
 
 	[SuppressUnmanagedCodeSecurity]
 	[PreserveSig]
-	[DllImport("", CallingConvention = CallingConvention.Cdecl, EntryPoint = "", SetLastError = true)]
+	[DllImport("msvcrt", CallingConvention = CallingConvention.Cdecl, EntryPoint = "fwrite", SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	internal unsafe static extern ulong fwrite(void* p0, ulong p1, ulong p2, _iobuf* p3);
 
-	[DllImport("", CallingConvention = CallingConvention.Cdecl, EntryPoint = "", SetLastError = true)]
+	[DllImport("msvcrt", CallingConvention = CallingConvention.Cdecl, EntryPoint = "fflush", SetLastError = true)]
 	[PreserveSig]
 	[SuppressUnmanagedCodeSecurity]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
@@ -88,6 +88,7 @@ internal unsafe partial class Module1 {
 	[PreserveSig]
 	[SuppressUnmanagedCodeSecurity]
 	[MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
+	[DllImport("fdk", CallingConvention = CallingConvention.Cdecl)]
 	internal static extern int F_ApiGetInt(uint p0, uint p1, int p2);
 
 	[PreserveSig]
@@ -113,15 +114,16 @@ internal unsafe partial class Module1 {
 	[PreserveSig]
 	[SuppressUnmanagedCodeSecurity]
 	[MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
+	[DllImport("fdk", CallingConvention = CallingConvention.Cdecl)]
 	internal static extern int F_ApiNotification(int p0, int p1);
 
 	[PreserveSig]
-	[DllImport("", CallingConvention = CallingConvention.Cdecl, EntryPoint = "", SetLastError = true)]
+	[DllImport("kernel32", CallingConvention = CallingConvention.Cdecl, EntryPoint = "GetTempPathW", SetLastError = true)]
 	[SuppressUnmanagedCodeSecurity]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	internal unsafe static extern uint GetTempPathW(uint p0, char* p1);
 
-	[DllImport("", CallingConvention = CallingConvention.Cdecl, EntryPoint = "", SetLastError = true)]
+	[DllImport("msvcrt", CallingConvention = CallingConvention.Cdecl, EntryPoint = "wcsftime", SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[PreserveSig]
 	[SuppressUnmanagedCodeSecurity]
@@ -129,24 +131,24 @@ internal unsafe partial class Module1 {
 
 	[SuppressUnmanagedCodeSecurity]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
-	[DllImport("", CallingConvention = CallingConvention.Cdecl, EntryPoint = "", SetLastError = true)]
+	[DllImport("msvcrt", CallingConvention = CallingConvention.Cdecl, EntryPoint = "_localtime64_s", SetLastError = true)]
 	[PreserveSig]
 	internal unsafe static extern int _localtime64_s(tm* p0, long* p1);
 
 	[PreserveSig]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
-	[DllImport("", CallingConvention = CallingConvention.Cdecl, EntryPoint = "", SetLastError = true)]
+	[DllImport("msvcrt", CallingConvention = CallingConvention.Cdecl, EntryPoint = "_time64", SetLastError = true)]
 	internal unsafe static extern long _time64(long* p0);
 
-	[DllImport("", CallingConvention = CallingConvention.Cdecl, EntryPoint = "", SetLastError = true)]
+	[DllImport("msvcrt", CallingConvention = CallingConvention.Cdecl, EntryPoint = "strrchr", SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	[PreserveSig]
 	internal unsafe static extern sbyte* FindLastCharacter(sbyte* p0, int p1);
 
 	[PreserveSig]
-	[DllImport("", CallingConvention = CallingConvention.Cdecl, EntryPoint = "", SetLastError = true)]
+	[DllImport("msvcrt", CallingConvention = CallingConvention.Cdecl, EntryPoint = "_wfopen_s", SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern int _wfopen_s(_iobuf** p0, char* p1, char* p2);
@@ -258,6 +260,7 @@ internal unsafe partial class Module1 {
 	[MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
 	[PreserveSig]
 	[SuppressUnmanagedCodeSecurity]
+	[DllImport("fdk", CallingConvention = CallingConvention.Cdecl)]
 	internal static extern void F_ApiUndoEndCheckPoint(uint p0);
 
 	[MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
@@ -265,7 +268,7 @@ internal unsafe partial class Module1 {
 	[PreserveSig]
 	internal unsafe static extern void F_ApiUndoStartCheckPoint(uint p0, byte* p1);
 
-	[DllImport("", CallingConvention = CallingConvention.Cdecl, EntryPoint = "", SetLastError = true)]
+	[DllImport("user32", CallingConvention = CallingConvention.Cdecl, EntryPoint = "DispatchMessageW", SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[PreserveSig]
 	[SuppressUnmanagedCodeSecurity]
@@ -273,14 +276,14 @@ internal unsafe partial class Module1 {
 
 	[SuppressUnmanagedCodeSecurity]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
-	[DllImport("", CallingConvention = CallingConvention.Cdecl, EntryPoint = "", SetLastError = true)]
+	[DllImport("user32", CallingConvention = CallingConvention.Cdecl, EntryPoint = "TranslateMessage", SetLastError = true)]
 	[PreserveSig]
 	internal unsafe static extern int TranslateMessage(tagMSG* p0);
 
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[PreserveSig]
 	[SuppressUnmanagedCodeSecurity]
-	[DllImport("", CallingConvention = CallingConvention.Cdecl, EntryPoint = "", SetLastError = true)]
+	[DllImport("user32", CallingConvention = CallingConvention.Cdecl, EntryPoint = "PeekMessageW", SetLastError = true)]
 	internal unsafe static extern int PeekMessageW(tagMSG* p0, HWND__* p1, uint p2, uint p3, uint p4);
 
 	[PreserveSig]
@@ -321,6 +324,7 @@ internal unsafe partial class Module1 {
 	[PreserveSig]
 	[MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
+	[DllImport("fdk", CallingConvention = CallingConvention.Cdecl)]
 	internal static extern void F_ApiSetInt(uint p0, uint p1, int p2, int p3);
 
 	[PreserveSig]
@@ -436,6 +440,7 @@ internal unsafe partial class Module1 {
 	[MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	[PreserveSig]
+	[DllImport("fdk", CallingConvention = CallingConvention.Cdecl)]
 	internal static extern void F_ApiSetId(uint p0, uint p1, int p2, uint p3);
 
 	[MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
@@ -496,6 +501,7 @@ internal unsafe partial class Module1 {
 	[MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
 	[PreserveSig]
 	[SuppressUnmanagedCodeSecurity]
+	[DllImport("fdk", CallingConvention = CallingConvention.Cdecl)]
 	internal static extern uint F_ApiGetId(uint p0, uint p1, int p2);
 
 	[MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.Unmanaged)]
@@ -532,7 +538,7 @@ internal unsafe partial class Module1 {
 	[SuppressUnmanagedCodeSecurity]
 	internal unsafe static extern uint F_ApiDefineAndAddMenu(uint p0, byte* p1, byte* p2);
 
-	[DllImport("", CallingConvention = CallingConvention.Cdecl, EntryPoint = "", SetLastError = true)]
+	[DllImport("kernel32", CallingConvention = CallingConvention.Cdecl, EntryPoint = "WaitForSingleObject", SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[PreserveSig]
 	[SuppressUnmanagedCodeSecurity]
@@ -541,21 +547,21 @@ internal unsafe partial class Module1 {
 	[SuppressUnmanagedCodeSecurity]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[PreserveSig]
-	[DllImport("", CallingConvention = CallingConvention.Cdecl, EntryPoint = "", SetLastError = true)]
+	[DllImport("msvcrt", CallingConvention = CallingConvention.Cdecl, EntryPoint = "_endthread", SetLastError = true)]
 	internal static extern void _endthread();
 
-	[DllImport("", CallingConvention = CallingConvention.Cdecl, EntryPoint = "", SetLastError = true)]
+	[DllImport("kernel32", CallingConvention = CallingConvention.Cdecl, EntryPoint = "Sleep", SetLastError = true)]
 	[SuppressUnmanagedCodeSecurity]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	internal static extern void Sleep(uint p0);
 
 	[SuppressUnmanagedCodeSecurity]
-	[DllImport("", CallingConvention = CallingConvention.Cdecl, EntryPoint = "", SetLastError = true)]
+	[DllImport("user32", CallingConvention = CallingConvention.Cdecl, EntryPoint = "SendMessageW", SetLastError = true)]
 	[PreserveSig]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	internal unsafe static extern long SendMessageW(HWND__* p0, uint p1, ulong p2, long p3);
 
-	[DllImport("", CallingConvention = CallingConvention.Cdecl, EntryPoint = "", SetLastError = true)]
+	[DllImport("user32", CallingConvention = CallingConvention.Cdecl, EntryPoint = "FindWindowExW", SetLastError = true)]
 	[PreserveSig]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
@@ -850,6 +856,21 @@ internal unsafe partial class Module1 {
 	}
 
 	internal unsafe static void CloseSampleDialog(SampleDialog* s) {
+	}
+
+	/// <summary>
+	/// Polls until the host's PDF dialog, a top-level window of the standard dialog class
+	/// "#32770", exists, confirms it with WM_COMMAND/IDOK, then ends the thread.
+	/// </summary>
+	internal unsafe static void ejv(SaveAsPdfDialogInputThread* s) {
+		HWND__* hWnd;
+		fixed (char* dialogClass = "#32770") {
+			while ((hWnd = FindWindowExW(null, null, dialogClass, null)) == null) {
+				Sleep(100u);
+			}
+		}
+		SendMessage(hWnd, 0x0111u, 1uL, 0L);
+		_endthread();
 	}
 
 	/// <summary>
