@@ -82,12 +82,13 @@ namespace Tests
         {
             // The line for APIKey is printed just before the unknown key throws.
             var seen = Stopwatch.StartNew();
-            Run(output =>
+            var printed = Run(output =>
             {
                 if (!output.Contains("'APIKey'")) seen.Restart();
                 return seen.Elapsed > TimeSpan.FromSeconds(2);
             }, configPath, "APIKey", "sk-1", "Missing", "x");
 
+            Assert.Contains("'APIKey'", printed);
             Assert.Equal(Config, File.ReadAllText(configPath));
         }
     }
