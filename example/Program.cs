@@ -1,7 +1,10 @@
-// The library's example: proofreads a text through GptApi as ProofreadingDialog does, then lists
-// the changes. APIKey and Model come from the DotNetLibrary.dll.config beside it.
+// The library's example: starts the plug-in as the host does, by loading the FMPlugin.dll beside
+// it and calling its F_ApiInitialize, then proofreads a text through GptApi as ProofreadingDialog
+// does and lists the changes. APIKey and Model come from the DotNetLibrary.dll.config beside it.
 //   Example.exe <text> <chat-completions URL>
 using System;
+using System.IO;
+using System.Reflection;
 using DotNetLibrary;
 
 namespace Example
@@ -10,6 +13,9 @@ namespace Example
     {
         static void Main(string[] args)
         {
+            var plugin = Assembly.LoadFrom(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "FMPlugin.dll"));
+            plugin.GetType("Module1").GetMethod("F_ApiInitialize", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, new object[] { 0 });
+
             GptApi.apiUrl = args[1];
             ShowResultInTextBox ignore = (text, isResultTextBox) => { };
 

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Reflection;
 using System.Text;
 using Xunit;
 
@@ -75,6 +76,49 @@ namespace Tests
 
             Assert.Equal(Path.Combine(directory, "DotNetLibrary.dll"), found.Location);
             Assert.Null(Module1.ResolveAssemblyFromAppDirectory(null, new ResolveEventArgs("NoSuchAssembly")));
+        }
+
+        [Fact]
+        public void FApiInitializeResolvesDotNetLibraryFromThePluginFolder()
+        {
+            // The host runs from a folder of its own, which the runtime probes; the plug-in's folder is the tests' folder.
+            var hostFolder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Path.GetRandomFileName())).FullName;
+            File.Copy(typeof(PluginHost).Assembly.Location, Path.Combine(hostFolder, "Tests.dll"));
+            var domain = AppDomain.CreateDomain("host", null, new AppDomainSetup { ApplicationBase = hostFolder });
+            try
+            {
+                var host = (PluginHost)domain.CreateInstanceAndUnwrap("Tests", typeof(PluginHost).FullName);
+
+                Assert.False(host.LoadsDotNetLibrary());
+                host.Start(typeof(Module1).Assembly.Location);
+                Assert.True(host.LoadsDotNetLibrary());
+            }
+            finally
+            {
+                AppDomain.Unload(domain);
+                Directory.Delete(hostFolder, true);
+            }
+        }
+
+        /// <summary>
+        /// Plays the host in another AppDomain: loads the plug-in from its path and starts it by name.
+        /// </summary>
+        public class PluginHost : MarshalByRefObject
+        {
+            public void Start(string plugin) =>
+                Assembly.LoadFrom(plugin).GetType("Module1").GetMethod("F_ApiInitialize", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, new object[] { 0 });
+
+            public bool LoadsDotNetLibrary()
+            {
+                try
+                {
+                    return Assembly.Load("DotNetLibrary") != null;
+                }
+                catch (FileNotFoundException)
+                {
+                    return false;
+                }
+            }
         }
 
         [Fact]

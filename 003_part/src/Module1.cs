@@ -843,6 +843,23 @@ internal unsafe partial class Module1 {
 	}
 
 	/// <summary>
+	/// The plug-in's PluginApp, kept for as long as the plug-in is loaded.
+	/// </summary>
+	internal static PluginApp pluginApp;
+
+	/// <summary>
+	/// The plug-in's start, which the host calls after loading it: assemblies beside this one
+	/// resolve from here on, then the PluginApp is created and told that the plug-in is loaded.
+	/// </summary>
+	internal unsafe static void F_ApiInitialize(int initialization) {
+		AppDomain.CurrentDomain.AssemblyResolve += ResolveAssemblyFromAppDirectory;
+		fixed (PluginApp* app = &pluginApp) {
+			InitializePluginApp(app, (HINSTANCE__*)Marshal.GetHINSTANCE(typeof(Module1).Module));
+			NotifyPluginLoaded(app);
+		}
+	}
+
+	/// <summary>
 	/// Returns s unchanged, and ownership stays with the caller.
 	/// </summary>
 	internal unsafe static PrjUtility* PassThroughPrjUtility(PrjUtility* s) {

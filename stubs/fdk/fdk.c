@@ -2,7 +2,7 @@
  * Stand-in for the host application's FDK C API; not the real FDK. It holds only the calls that
  * the plug-in's helpers import: properties of (document, object, property) kept in memory as ids
  * or ints, where a property that was never set reads 0, and the notification and undo calls,
- * which have no host behind them here. The test project builds it as libfdk.so.
+ * which have no host behind them here. fdk.targets builds it as libfdk.so.
  */
 #include <stdlib.h>
 
