@@ -67,10 +67,15 @@ namespace Tests
         }
 
         [Fact]
-        public async Task MissingKeyOrModelMakesNoRequest()
+        public async Task MissingConfigKeyOrModelMakesNoRequest()
         {
             using (var server = new ChatCompletionsServer(prefix, "sk-test"))
             {
+                File.Delete(typeof(GptApi).Assembly.Location + ".config");
+                var (_, message, status) = await GptApi.GetProofreadingText("文", true, PolitenessType.Casual, Show);
+                Assert.Equal("", status);
+                Assert.Contains("DotNetLibrary.dll.config", message);
+
                 WriteConfig("", "gpt-test");
                 Assert.Equal(("", "APIKeyを設定してください。", ""), await GptApi.GetProofreadingText("文", true, PolitenessType.Casual, Show));
 

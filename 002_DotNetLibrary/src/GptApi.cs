@@ -30,7 +30,16 @@ namespace DotNetLibrary
         /// </summary>
         static public async Task<(string, string, string)> GetProofreadingText(string input, bool notationCheck, PolitenessType Politeness, ShowResultInTextBox showAnswer)
         {
-            SetProperty();
+            // An absent or unreadable config file returns its error with an empty status, so the
+            // caller shows the message instead of the exception reaching the click handler.
+            try
+            {
+                SetProperty();
+            }
+            catch (Exception e)
+            {
+                return ("", e.Message, "");
+            }
             // A missing key or model returns an empty status rather than "OK", so the caller shows
             // the message and never makes the second request.
             if (apiKey == "")
