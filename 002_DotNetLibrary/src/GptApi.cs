@@ -185,10 +185,11 @@ namespace DotNetLibrary
                     catch (Exception e)
                     {
                         // Only a 429 response is retried; any other failure returns the exception
-                        // message together with the status name.
+                        // message together with the status name, or an empty status when the
+                        // reading of a successful response failed.
                         if ((int)response.StatusCode != 429)
                         {
-                            return (e.Message , response.StatusCode.ToString());
+                            return (e.Message , response.IsSuccessStatusCode ? "" : response.StatusCode.ToString());
                         }
 
                         maxRetryCount++;

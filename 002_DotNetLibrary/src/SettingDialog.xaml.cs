@@ -132,6 +132,7 @@ namespace DotNetLibrary
             {
                 // エラーハンドリング
                 Console.WriteLine("エラー: " + ex.Message);
+                MessageBox.Show("エラー: " + ex.Message, "失敗", MessageBoxButton.OK, MessageBoxImage.Hand);
             }
 
         }
